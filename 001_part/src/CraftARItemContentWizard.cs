@@ -48,9 +48,8 @@ public class CraftARItemContentWizard : ScriptableWizard {
 
         //Load item resource file
         GameObject itemPrefab = AssetDatabase.LoadAssetAtPath ("Assets/CraftAR/Prefabs/ARItem.prefab",typeof(GameObject)) as GameObject;
-        // The dialog text names a different folder from the path that was loaded.
         if (itemPrefab == null) {
-            EditorUtility.DisplayDialog("Error creating ARItem", "Could not find 'ARItem.prefab' at 'Assets/Cylano/Prefabs/'", "OK", "");
+            EditorUtility.DisplayDialog("Error creating ARItem", "Could not find 'ARItem.prefab' at 'Assets/CraftAR/Prefabs/'", "OK", "");
             return;
         } 
 

@@ -54,8 +54,8 @@ public class CraftARSDKEditor : Editor
         GUILayout.Label(t);
         GUILayout.FlexibleSpace();
         GUILayout.EndHorizontal();
-        // The list built in OnEnable is never drawn here, so only the logo shows.
         serializedObject.Update();
+        list.DoLayoutList();
         serializedObject.ApplyModifiedProperties();
         if (GUI.changed) {
             EditorUtility.SetDirty(target);

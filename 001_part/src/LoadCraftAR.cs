@@ -213,9 +213,7 @@ public static class LoadCraftAR{
                         FileUtil.ReplaceFile("Assets/Plugins/CraftARSDKLib.dll.mdb."+os,"Assets/Plugins/CraftARSDKLib.dll.mdb");
                     }
                 } else if ( Application.platform == RuntimePlatform.WindowsEditor ) {
-                    if ( System.IO.File.Exists("Assets/Plugins/CraftARSDKLib.dll.pdb."+os) ) {
-                        // The existence check uses the .dll.pdb name but the copy uses the .pdb
-                        // name.
+                    if ( System.IO.File.Exists("Assets/Plugins/CraftARSDKLib.pdb."+os) ) {
                         FileUtil.ReplaceFile("Assets/Plugins/CraftARSDKLib.pdb."+os,"Assets/Plugins/CraftARSDKLib.pdb");
                     }
                 } else {
