@@ -155,7 +155,7 @@ namespace UnityEditor
             {
                 selectedIndex = Array.IndexOf(displayedOptions, typed);
             }
-            GUIRecord.Line("<" + displayedOptions[selectedIndex] + "> of " + string.Join(" | ", displayedOptions));
+            GUIRecord.Line("<" + (selectedIndex < displayedOptions.Length ? displayedOptions[selectedIndex] : "") + "> of " + string.Join(" | ", displayedOptions));
             return selectedIndex;
         }
     }
