@@ -65,40 +65,23 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public override bool Equals(object other) => other is Object o ? this == o : other == null && !this;
         public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
-        public override string ToString() => name + " (" + GetType().Name + ")";
 
         public static Object Instantiate(Object original)
         {
-            if (original is Component c)
-            {
-                return ((GameObject)Instantiate(c.gameObject)).GetComponent(c.GetType());
-            }
+            var go = (GameObject)original;
             var table = new List<Object>();
-            if (original is GameObject go)
-            {
-                var copy = Serializer.ReadGameObject(Serializer.WriteGameObject(go, table), SceneManager.active, table, null);
-                copy.name = go.name + "(Clone)";
-                copy.prefabPath = Assets.PathOf(go) ?? go.prefabPath;
-                return copy;
-            }
-            var clone = (Object)Activator.CreateInstance(original.GetType(), true);
-            Serializer.ReadFields(clone, Serializer.WriteFields(original, table), table);
-            clone.name = original.name + "(Clone)";
-            return clone;
+            var copy = Serializer.ReadGameObject(Serializer.WriteGameObject(go, table), SceneManager.active, table, null);
+            copy.name = go.name + "(Clone)";
+            copy.prefabPath = Assets.PathOf(go) ?? go.prefabPath;
+            return copy;
         }
-
-        public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            var o = Instantiate(original);
-            var t = (o as GameObject)?.transform ?? (o as Component)?.transform;
-            if (t != null)
-            {
-                t.position = position;
-                t.rotation = rotation;
-            }
-            return o;
+            var copy = (GameObject)Instantiate(original);
+            copy.transform.position = position;
+            copy.transform.rotation = rotation;
+            return copy;
         }
 
         public static void Destroy(Object obj) => DestroyImmediate(obj);
@@ -130,27 +113,18 @@ namespace UnityEngine
         }
 
         /// <summary>Calls a message method such as Awake or OnEnable, of any visibility, when the type has it.</summary>
-        internal static object Message(object target, string method, params object[] args)
+        internal static void Message(object target, string method)
         {
             for (var t = target.GetType(); t != null; t = t.BaseType)
             {
-                var m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, args.Select(a => a.GetType()).ToArray(), null);
+                var m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
                 if (m != null)
                 {
-                    try
-                    {
-                        return m.Invoke(target, args);
-                    }
-                    catch (TargetInvocationException e)
-                    {
-                        ExceptionDispatchInfoThrow(e.InnerException);
-                    }
+                    m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, null, null);
+                    return;
                 }
             }
-            return null;
         }
-
-        internal static void ExceptionDispatchInfoThrow(Exception e) => System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e).Throw();
     }
 
     public sealed class GameObject : Object
@@ -227,9 +201,7 @@ namespace UnityEngine
         internal Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
 
-        public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
         public Vector3 position { get => m_LocalPosition; set => m_LocalPosition = value; }
-        public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
         public Quaternion rotation { get => m_LocalRotation; set => m_LocalRotation = value; }
         public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
         public Transform parent { get => parentTransform; set => SetParent(value); }
@@ -326,8 +298,6 @@ namespace UnityEngine
         {
             m_Shader = shader?.name;
         }
-
-        public Shader shader => Shader.Find(m_Shader);
     }
 
     public class Texture : Object

@@ -34,7 +34,6 @@ namespace UnityEngine
         public static GUILayoutOption Height(float height) => new GUILayoutOption();
         public static void BeginHorizontal(params GUILayoutOption[] options) { }
         public static void EndHorizontal() { }
-        public static void BeginVertical(params GUILayoutOption[] options) { }
         public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { }
         public static void EndVertical() { }
         public static void FlexibleSpace() { }
