@@ -109,7 +109,8 @@ public class Host
                     Call(arg);
                     break;
                 case "set":
-                    Set(arg.Split(' ')[0], arg.Substring(arg.Split(' ')[0].Length).Trim());
+                    string name = arg.Split(' ')[0];
+                    Set(name, arg.Substring(name.Length).Trim());
                     break;
                 case "press":
                     var wizard = EditorWindow.windows.OfType<ScriptableWizard>().LastOrDefault() ?? throw new InvalidOperationException("No wizard is open");

@@ -251,7 +251,7 @@ namespace UnityEditor
         /// <summary>Writes the object as a prefab asset and returns that asset; the object becomes its instance.</summary>
         public static GameObject CreatePrefab(string path, GameObject go)
         {
-            File.WriteAllText(path, Serializer.Text(Serializer.WriteGameObject(go, null)));
+            Serializer.WriteFile(path, Serializer.Write(go));
             Assets.Forget(path);
             go.prefabPath = path;
             return (GameObject)Assets.Load(path, typeof(GameObject));
@@ -274,10 +274,9 @@ namespace UnityEditor
                 var assets = new JsonObject();
                 foreach (var name in build.assetNames)
                 {
-                    var asset = Assets.Load(name, typeof(Object));
-                    assets[name] = asset is GameObject go ? Serializer.WriteGameObject(go, null) : Serializer.WriteFields(asset, null);
+                    assets[name] = Serializer.Write(Assets.Load(name, typeof(Object)));
                 }
-                File.WriteAllText(Path.Combine(outputPath, build.assetBundleName), Serializer.Text(new JsonObject { ["target"] = targetPlatform.ToString(), ["assets"] = assets }));
+                Serializer.WriteFile(Path.Combine(outputPath, build.assetBundleName), new JsonObject { ["target"] = targetPlatform.ToString(), ["assets"] = assets });
                 Console.WriteLine("Built asset bundle " + build.assetBundleName + " for " + targetPlatform);
             }
             return new AssetBundleManifest();
@@ -415,7 +414,7 @@ namespace UnityEditor.SceneManagement
         public static bool SaveScene(Scene scene, string dstScenePath)
         {
             var roots = new JsonArray(scene.roots.Select(g => (JsonNode)Serializer.WriteGameObject(g, null)).ToArray());
-            File.WriteAllText(dstScenePath, Serializer.Text(new JsonObject { ["roots"] = roots }));
+            Serializer.WriteFile(dstScenePath, new JsonObject { ["roots"] = roots });
             scene.path = dstScenePath;
             scene.name = Path.GetFileNameWithoutExtension(dstScenePath);
             Console.WriteLine("Saved scene " + dstScenePath);

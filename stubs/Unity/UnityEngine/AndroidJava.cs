@@ -27,8 +27,7 @@ namespace UnityEngine
         /// <summary>Searches the loaded assemblies, then loads the one named as the Java package.</summary>
         internal static Type FindType(string name)
         {
-            return AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null)
-                ?? Assembly.Load(name.Substring(0, name.LastIndexOf('.'))).GetType(name, true);
+            return Serializer.FindType(name) ?? Assembly.Load(name.Substring(0, name.LastIndexOf('.'))).GetType(name, true);
         }
 
         internal static object Invoke(Type type, object target, string name, object[] args, BindingFlags flags)

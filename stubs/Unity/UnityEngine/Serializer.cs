@@ -18,6 +18,12 @@ namespace UnityEngine
 
         internal static string Text(JsonNode node) => node.ToJsonString(indented);
 
+        internal static void WriteFile(string path, JsonNode node) => File.WriteAllText(path, Text(node));
+
+        /// <summary>A GameObject with its hierarchy, or any other object with its type and fields.</summary>
+        internal static JsonObject Write(Object o) =>
+            o is GameObject go ? WriteGameObject(go, null) : new JsonObject { ["type"] = o.GetType().FullName, ["fields"] = WriteFields(o, null) };
+
         internal static Type FindType(string fullName) =>
             AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(fullName)).FirstOrDefault(t => t != null);
 
@@ -237,8 +243,7 @@ namespace UnityEngine
         /// <summary>Writes a prefab, material or other asset and keeps the object as that asset.</summary>
         internal static void Save(Object o, string path)
         {
-            var j = o is GameObject go ? Serializer.WriteGameObject(go, null) : new JsonObject { ["type"] = o.GetType().FullName, ["fields"] = Serializer.WriteFields(o, null) };
-            File.WriteAllText(path, Serializer.Text(j));
+            Serializer.WriteFile(path, Serializer.Write(o));
             o.name = Path.GetFileNameWithoutExtension(path);
             cache[path] = (o, File.GetLastWriteTimeUtc(path));
         }
@@ -277,7 +282,7 @@ namespace UnityEngine
         {
             Data[key] = JsonSerializer.SerializeToNode(value, names);
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
-            File.WriteAllText(path, Serializer.Text(Data));
+            Serializer.WriteFile(path, Data);
         }
 
         internal void Reset() => data = null;
