@@ -183,8 +183,8 @@ public class WizardTests : InProject
     [Fact]
     public void CreateAssetWritesANewScriptableObjectAsset()
     {
-        Run("call CraftAREditor.CreateAsset<ScriptableObject>");
-        Assert.True(File.Exists("Assets/New ScriptableObject.asset"));
+        Run("call CraftAREditor.CreateAsset<ScriptableObject>", "call CraftAREditor.CreateAsset<ScriptableObject>");
+        Assert.True(File.Exists("Assets/New ScriptableObject.asset") && File.Exists("Assets/New ScriptableObject 1.asset"));
     }
 }
 
@@ -195,16 +195,12 @@ public class InspectorTests : InProject
     {
         Android();
         Image("Assets/poster.jpg", 640, 480);
-        Run("menu CraftAR/Create new CraftAR App", "set appScriptName MyApp", "press");
-        var sdk = (CraftARSDK)UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects()[0].GetComponent(typeof(CraftARSDK));
-        sdk.items.Add(new CraftARSDK.ARItemEntry { Prefab = (GameObject)AssetDatabase.LoadAssetAtPath("Assets/CraftAR/Prefabs/CraftARSDK.prefab", typeof(GameObject)) });
-        foreach (var c in new[] { "select CraftARSDK", "show", "click Element 0" })
-        {
-            host.Execute(c);
-        }
-        var text = output.ToString().Replace("\r", "");
-        Assert.Contains("== Inspector: CraftARSDK ==\n[image logo_craftar_small 128x32]\nARItems\n  Element 0: Prefab: CraftARSDK\n", text);
+        var text = Run("menu CraftAR/Create new CraftAR App", "set appScriptName MyApp", "press", "select CraftARSDK", "click -", "click +",
+            "type Element 0=Assets/CraftAR/Prefabs/CraftARSDK.prefab", "show", "click Element 0", "click -", "show").Replace("\r", "");
+        Assert.Contains("Nothing on screen took '-'", text);
+        Assert.Contains("== Inspector: CraftARSDK ==\n[image logo_craftar_small 128x32]\nARItems\n  Element 0: Prefab: CraftARSDK\n[+]\n[-]\n", text);
         Assert.Contains("Pinged CraftARSDK Assets/CraftAR/Prefabs/CraftARSDK.prefab", text);
+        Assert.EndsWith("ARItems\n  List is Empty\n[+]\n[-]  (disabled)\n", text);
         Assert.DoesNotContain("== Inspector: Transform", text);
 
         text = Run("menu CraftAR/Create new CraftAR Item", "set itemName Poster", "set referenceImage Assets/poster.jpg", "press",

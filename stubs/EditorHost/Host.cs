@@ -246,7 +246,7 @@ public class Host
         var screen = new List<string>();
         foreach (var window in EditorWindow.windows.ToList())
         {
-            GUIRecord.lines.Clear();
+            GUIRecord.Begin();
             screen.Add("== " + window.titleContent.text + " ==");
             if (window is ScriptableWizard wizard)
             {
@@ -263,7 +263,7 @@ public class Host
         }
         foreach (var (component, editor) in inspectors.Where(i => i.component && (i.component.hideFlags & HideFlags.HideInInspector) == 0))
         {
-            GUIRecord.lines.Clear();
+            GUIRecord.Begin();
             screen.Add("== Inspector: " + component.GetType().Name + " ==");
             editor?.OnInspectorGUI();
             screen.AddRange(GUIRecord.lines);

@@ -285,7 +285,16 @@ namespace UnityEditor
 
     public static class ProjectWindowUtil
     {
-        public static void CreateAsset(Object asset, string pathName) => AssetDatabase.CreateAsset(asset, "Assets/" + pathName);
+        /// <summary>A name already taken gets a number: "New T 1.asset" and so on.</summary>
+        public static void CreateAsset(Object asset, string pathName)
+        {
+            string path = "Assets/" + pathName;
+            for (int i = 1; File.Exists(path); i++)
+            {
+                path = "Assets/" + Path.GetFileNameWithoutExtension(pathName) + " " + i + Path.GetExtension(pathName);
+            }
+            AssetDatabase.CreateAsset(asset, path);
+        }
     }
 
     public class SerializedObject
@@ -366,12 +375,37 @@ namespace UnityEditor
         public SerializedProperty GetArrayElementAtIndex(int i) => new SerializedProperty(null, null, (System.Collections.IList)value, i, "Element " + i);
         public SerializedProperty FindPropertyRelative(string relativePropertyPath) => Of(value, relativePropertyPath);
 
-        /// <summary>A new element copies the one at the index, or is empty in an empty list.</summary>
+        Type type => list != null ? list.GetType().GetGenericArguments()[0] : fieldInfo.FieldType;
+
+        /// <summary>
+        /// A new element copies the one at the index (a serializable class field by field, object
+        /// references shared), or is empty in an empty list.
+        /// </summary>
         public void InsertArrayElementAtIndex(int i)
         {
             var l = (System.Collections.IList)value;
             var type = l.GetType().GetGenericArguments()[0];
-            l.Insert(i, i < l.Count ? l[i] : type == typeof(string) ? "" : Activator.CreateInstance(type, true));
+            var copy = i < l.Count ? l[i] : type == typeof(string) ? "" : Activator.CreateInstance(type, true);
+            l.Insert(i, copy is Object || copy is string || copy == null ? copy : memberwiseClone.Invoke(copy, null));
+        }
+
+        static readonly System.Reflection.MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+
+        /// <summary>
+        /// An asset path put in the object field drawn for this property (a serializable class's object
+        /// fields); an empty or unknown path empties the field.
+        /// </summary>
+        internal void SetAsset(string path)
+        {
+            if (typeof(Object).IsAssignableFrom(type))
+            {
+                value = AssetDatabase.LoadAssetAtPath(path, type);
+                return;
+            }
+            foreach (var f in type.GetFields().Where(f => typeof(Object).IsAssignableFrom(f.FieldType)))
+            {
+                Of(value, f.Name).SetAsset(path);
+            }
         }
 
         /// <summary>The value as the inspector shows it.</summary>

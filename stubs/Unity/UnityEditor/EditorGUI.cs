@@ -110,8 +110,15 @@ namespace UnityEditor
 
         public static void EndDisabledGroup() => GUIRecord.disabled -= disabledGroups.Pop() ? 1 : 0;
 
-        public static void PropertyField(Rect position, SerializedProperty property, GUIContent label) =>
+        /// <summary>Typed input under the property's name is an asset path for its object field.</summary>
+        public static void PropertyField(Rect position, SerializedProperty property, GUIContent label)
+        {
+            if (GUIRecord.Input(property.displayName, out var path))
+            {
+                property.SetAsset(path);
+            }
             GUIRecord.Line(property.displayName + ": " + property.Describe());
+        }
     }
 
     public static class EditorGUILayout
@@ -168,7 +175,10 @@ namespace UnityEditorInternal
         public static bool HasPro() => false;
     }
 
-    /// <summary>Rows are labelled "Element i"; a click on that label selects the row.</summary>
+    /// <summary>
+    /// Rows are labelled "Element i"; a click on that label selects the row. The add button "+" appends
+    /// a copy of the last row and selects it; the remove button "-" takes out the selected row.
+    /// </summary>
     public class ReorderableList
     {
         public delegate void SelectCallbackDelegate(ReorderableList list);
@@ -180,10 +190,13 @@ namespace UnityEditorInternal
         public ElementCallbackDelegate drawElementCallback;
         public UnityEditor.SerializedProperty serializedProperty;
         public int index = -1;
+        readonly bool displayAdd, displayRemove;
 
         public ReorderableList(UnityEditor.SerializedObject serializedObject, UnityEditor.SerializedProperty elements, bool draggable, bool displayHeader, bool displayAddButton, bool displayRemoveButton)
         {
             serializedProperty = elements;
+            displayAdd = displayAddButton;
+            displayRemove = displayRemoveButton;
         }
 
         public void DoLayoutList()
@@ -208,6 +221,23 @@ namespace UnityEditorInternal
                 }
             }
             GUIRecord.indent--;
+            if (displayAdd && GUIRecord.Button("+"))
+            {
+                serializedProperty.InsertArrayElementAtIndex(Math.Max(serializedProperty.arraySize - 1, 0));
+                index = serializedProperty.arraySize - 1;
+            }
+            if (displayRemove)
+            {
+                int none = index < 0 ? 1 : 0;
+                GUIRecord.disabled += none;
+                bool remove = GUIRecord.Button("-");
+                GUIRecord.disabled -= none;
+                if (remove)
+                {
+                    ((System.Collections.IList)serializedProperty.value).RemoveAt(index);
+                    index = Math.Min(index, serializedProperty.arraySize - 1);
+                }
+            }
         }
     }
 }

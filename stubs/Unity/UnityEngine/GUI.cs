@@ -83,11 +83,17 @@ namespace UnityEngine
             var unused = clicks.Concat(inputs.Keys).ToList();
             clicks.Clear();
             inputs.Clear();
+            Begin();
+            return unused;
+        }
+
+        /// <summary>Starts drawing a window or inspector: indent and disabled groups start afresh.</summary>
+        internal static void Begin()
+        {
             lines.Clear();
             lastLabel = null;
             indent = 0;
             disabled = 0;
-            return unused;
         }
     }
 }
