@@ -228,10 +228,9 @@ namespace UnityEditorInternal
             }
             if (displayRemove)
             {
-                int none = index < 0 ? 1 : 0;
-                GUIRecord.disabled += none;
+                UnityEditor.EditorGUI.BeginDisabledGroup(index < 0);
                 bool remove = GUIRecord.Button("-");
-                GUIRecord.disabled -= none;
+                UnityEditor.EditorGUI.EndDisabledGroup();
                 if (remove)
                 {
                     ((System.Collections.IList)serializedProperty.value).RemoveAt(index);
