@@ -122,6 +122,12 @@ public class WizardTests : InProject
         text = Run("menu CraftAR/Create new CraftAR App", "set appScriptName Second", "press");
         Assert.True(File.Exists("Assets/Applications/Second/Second.unity"));
         Assert.DoesNotContain("Created asset", text);
+
+        Image("Assets/poster.jpg", 640, 480);
+        text = Run("menu CraftAR/Create new CraftAR Item", "set itemName Poster", "set referenceImage Assets/poster.jpg", "press",
+            "answer Cancel", "menu CraftAR/Create new CraftAR App", "answer Cancel", "menu CraftAR/Create new CraftAR Item", "show", "hierarchy");
+        Assert.Equal(2, text.Split("[Save] [Don't Save] [Cancel] -> Cancel").Length - 1);
+        Assert.Contains("> show\n> hierarchy\nARItem_Poster [ARItem]", text.Replace("\r", ""));
     }
 
     [Fact]

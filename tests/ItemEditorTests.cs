@@ -56,6 +56,8 @@ public class ItemEditorTests : InProject
         Assert.DoesNotContain("AR_Reference", File.ReadAllText("Assets/ARItems/Poster0/Poster0_bundle_android"));
         Assert.Contains("AR_Reference", File.ReadAllText("Assets/ARItems/Poster0/ARItem_Poster0.prefab"));
         Assert.False(Directory.Exists("Assets/ARItems/Poster0/tmpAssetBuildDirectory"));
+        text = Then("menu CraftAR/Create new CraftAR Item", "set itemName Terror", "set referenceImage Assets/poster.jpg", "press", "select ARItem_Terror", "click Publish New Item");
+        Assert.Contains("Dialog 'Sucess': Item Terror published succesfully", text);
     }
 
     [Fact]
@@ -75,6 +77,11 @@ public class ItemEditorTests : InProject
     {
         var text = Run(NewItem("type API Key=secret", "click Load Collections", "show", "select ARItem_Poster0/AR_Reference", "show"));
         Assert.Equal(2, text.Split("Warning: Please select a valid ARItem.").Length - 1);
+        server.Media = null; // the server fails to store media: each bundle upload gets an error
+        text = Then("select ARItem_Poster0", "click Publish New Item");
+        Assert.Contains("POST /api/v0/media/ 400", text);
+        Assert.Contains("Dialog 'Unable to create item'", text);
+        Assert.Empty(server.Items);
         Directory.CreateDirectory("Assets/ARItems/Poster0/tmpAssetBuildDirectory");
         text = Then("select ARItem_Poster0", "click Publish New Item");
         Assert.Contains("Error: Directory Assets/ARItems/Poster0/tmpAssetBuildDirectory already exists", text);

@@ -550,9 +550,11 @@ using System;
                 var path = target.Value;
                 var platform = target.Key;
                 byte[] fileBytes = File.ReadAllBytes(path);
-                // A failed upload returns null and stores it as that platform's URL without
-                // stopping the loop.
+                // A failed upload returns null; the exception stops the publish before the item is
+                // created, and the caller's catch reports it.
                 string assetUrl = UploadBundle(fileBytes, itemName+"_bundle_"+platform+".unity3d");
+                if (assetUrl == null)
+                    throw new Exception("Unable to upload the " + platform + " bundle");
                 resultUrls.Add(platform, assetUrl);
             }
             return resultUrls;
@@ -583,8 +585,9 @@ using System;
 		    {
 		    }
 
-		    // Any response text containing "error" counts as failure, even with HTTP success.
-		    if (www.error != null || www.text.Contains("error"))
+		    // A quoted "error" in the response counts as failure, even with HTTP success; a file
+		    // name holding the word, such as Terror_bundle_android.unity3d, does not.
+		    if (www.error != null || www.text.Contains("\"error\""))
 		    {
 		        CDebug.LogError (www.error + " - " + www.text);		        
 		        return null;

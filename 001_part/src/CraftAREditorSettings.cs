@@ -55,8 +55,9 @@ public class CraftAREditorSettings
             {
                 JSONObject collection = objects[i];
                 API_COLLECTION api_coll = new API_COLLECTION(collection["uuid"].str, collection["resource_uri"].str, collection["name"].str);
-                // Add throws on a duplicate collection name, leaving the dictionary partly filled
-                // and the names still at the placeholder.
+                // Collections are listed by name: of two with the same name, the first is kept.
+                if (collections.ContainsKey(api_coll.name))
+                    continue;
                 collections.Add(api_coll.name, api_coll);
                 names.Add(api_coll.name);
             }

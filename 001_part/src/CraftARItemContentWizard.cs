@@ -22,7 +22,8 @@ public class CraftARItemContentWizard : ScriptableWizard {
     string referencePath = "";
         
     public static void CreateWizard(){
-        EditorSceneManager.SaveModifiedScenesIfUserWantsTo( new Scene[]{SceneManager.GetActiveScene()} );
+        if (!EditorSceneManager.SaveModifiedScenesIfUserWantsTo( new Scene[]{SceneManager.GetActiveScene()} ))
+            return;
         // Create wizard window
         ScriptableWizard.DisplayWizard<CraftARItemContentWizard>("New AR Item", "Create");
         

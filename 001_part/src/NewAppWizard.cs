@@ -20,7 +20,8 @@ public class NewAppWizard : ScriptableWizard {
     string appsDirectory = "Assets/Applications";
     
     public static void CreateWizard(){        
-        EditorSceneManager.SaveModifiedScenesIfUserWantsTo( new Scene[]{SceneManager.GetActiveScene()} );
+        if (!EditorSceneManager.SaveModifiedScenesIfUserWantsTo( new Scene[]{SceneManager.GetActiveScene()} ))
+            return;
         try {
             // The exception is logged and the wizard opens anyway.
             EditorSceneManager.NewScene( NewSceneSetup.DefaultGameObjects );

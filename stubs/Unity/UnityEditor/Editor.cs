@@ -431,7 +431,27 @@ namespace UnityEditor.SceneManagement
 
     public static class EditorSceneManager
     {
-        public static bool SaveModifiedScenesIfUserWantsTo(Scene[] scenes) => true;
+        /// <summary>
+        /// Each scene with unsaved changes asks Save, Don't Save or Cancel: the host's answer, else Save.
+        /// Save writes a scene that has a path; Cancel returns false.
+        /// </summary>
+        public static bool SaveModifiedScenesIfUserWantsTo(Scene[] scenes)
+        {
+            foreach (var scene in scenes.Where(s => s.isDirty))
+            {
+                string answer = Project.answers.Count > 0 ? Project.answers.Dequeue() : "Save";
+                Console.WriteLine("Dialog 'Scene(s) Have Been Modified': Do you want to save the changes you made in " + (scene.path == "" ? "Untitled" : scene.path) + "? [Save] [Don't Save] [Cancel] -> " + answer);
+                if (answer == "Cancel")
+                {
+                    return false;
+                }
+                if (answer == "Save" && scene.path != "")
+                {
+                    SaveScene(scene, scene.path);
+                }
+            }
+            return true;
+        }
 
         public static Scene NewScene(NewSceneSetup setup)
         {
@@ -442,6 +462,7 @@ namespace UnityEditor.SceneManagement
                 camera.tag = "MainCamera";
                 camera.AddComponent<Camera>();
             }
+            SceneManager.active.isDirty = false;
             return SceneManager.active;
         }
 
@@ -450,6 +471,7 @@ namespace UnityEditor.SceneManagement
             var roots = new JsonArray(scene.roots.Select(g => (JsonNode)Serializer.WriteGameObject(g, null)).ToArray());
             Serializer.WriteFile(dstScenePath, new JsonObject { ["roots"] = roots });
             scene.path = dstScenePath;
+            scene.isDirty = false;
             scene.name = Path.GetFileNameWithoutExtension(dstScenePath);
             Console.WriteLine("Saved scene " + dstScenePath);
             return true;

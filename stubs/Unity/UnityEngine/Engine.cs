@@ -98,6 +98,10 @@ namespace UnityEngine
             {
                 go.transform.SetParent(null);
                 go.scene?.roots.Remove(go);
+                if (go.scene != null)
+                {
+                    go.scene.isDirty = true;
+                }
                 go.scene = null;
                 foreach (var t in go.transform.children.ToList())
                 {
@@ -145,6 +149,10 @@ namespace UnityEngine
             AddComponent(typeof(Transform));
             this.scene = scene;
             scene?.roots.Add(this);
+            if (scene != null)
+            {
+                scene.isDirty = true;
+            }
         }
 
         public Transform transform => (Transform)components[0];
@@ -392,6 +400,8 @@ namespace UnityEngine.SceneManagement
     {
         public string name = "";
         public string path = "";
+        /// <summary>Set when an object is created in or destroyed from the scene; saving clears it.</summary>
+        public bool isDirty { get; internal set; }
         internal readonly List<GameObject> roots = new List<GameObject>();
         public GameObject[] GetRootGameObjects() => roots.ToArray();
 
