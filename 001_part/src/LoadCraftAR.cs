@@ -26,7 +26,7 @@ public static class LoadCraftAR{
 
     static LoadCraftAR(){
 		// Combining with the existing delegate keeps other update handlers in place.
-		EditorApplication.update = (EditorApplication.CallbackFunction)Delegate.Combine(EditorApplication.update, new EditorApplication.CallbackFunction(Update));
+		EditorApplication.update += Update;
         toPlatform = BuildTarget.Android;
         toPlatformGroup = BuildTargetGroup.Android;
 
