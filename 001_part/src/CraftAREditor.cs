@@ -520,13 +520,13 @@ using System;
             BuildTarget[] buildTargets = new BuildTarget[] { BuildTarget.StandaloneWindows, BuildTarget.Android, BuildTarget.iOS };
             for(int platformIdx = 0; platformIdx < buildTargets.Length; platformIdx++){
                 if (exportPlatforms[platformIdx]) {
-                    string iosBundleName         = itemBaseName + "_" + targetSuffixes[platformIdx];
-                    bool success                 = ExportResource(itemInBundleDir, itemBasePath, iosBundleName, buildTargets[platformIdx]);
+                    string bundleName            = itemBaseName + "_" + targetSuffixes[platformIdx];
+                    bool success                 = ExportResource(itemInBundleDir, itemBasePath, bundleName, buildTargets[platformIdx]);
                 if (success)
                 {
                     // The path is the bundle file BuildAssetBundles writes into the item folder
                     // under the bundle name.
-                    exportPathDictionary.Add(targetSuffixes[platformIdx], itemBasePath + "/" + iosBundleName);                    
+                    exportPathDictionary.Add(targetSuffixes[platformIdx], itemBasePath + "/" + bundleName);                    
                 }				
                 }
             }
